@@ -44,7 +44,7 @@ namespace BalanceMainMenuHandler
 
                 string ret = procedure.Parameters.FromDb<string>("sSTR_VALUE");
                 if (string.IsNullOrEmpty(ret))
-                    throw new System.InvalidOperationException($"Не задано значение настройки {optionName}. Обратитесь к администратору.");
+                    throw new InvalidOperationException($"Не задано значение настройки {optionName}. Обратитесь к администратору.");
 
                 return ret;
             }
